@@ -40,7 +40,7 @@ public class AudioManager : MonoBehaviour
 
         if (isDestroyed == false)
         {
-            new Music();
+            new Sound();
             this.gameObject.AddComponent<AudioSource>();
 
             fileCount = 0;
@@ -396,7 +396,7 @@ public class AudioManager : MonoBehaviour
         return Regex.Replace(text, "<[^>]+>", string.Empty);
     }
 
-    private class Music
+    public class Sound
     {
         public string name;
         public AudioClip clip;

@@ -1,0 +1,9 @@
+/// <summary>
+/// The kinds of seed the player can fire.
+/// </summary>
+public enum SeedType
+{
+    Basic,
+    Bouncy,
+    Mighty
+}
