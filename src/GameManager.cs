@@ -60,7 +60,7 @@ public class GameManager : MonoBehaviour
     void LoadNextLevel()
     {
         _variableHolder.CurrentLevel++;
-        // Wraps after scene 3 back to scene 0, and index 0 is then passed on to LoadLevel.
+        // Wraps after scene 3 back to scene 0, the menu, which LoadLevel loads without level data.
         if (_variableHolder.CurrentLevel >= 4)
         {
             _variableHolder.CurrentLevel = 0;
@@ -74,9 +74,12 @@ public class GameManager : MonoBehaviour
         // is still present.
         SceneManager.LoadScene(levelNumber);
         StartCoroutine(AnnouncmentScreen($"Level\n0{levelNumber}"));
-        // Level data is indexed one below the scene index, so scene 1 uses _levels[0]; with scene
-        // 0 the index becomes -1 and this throws.
-        _levels[levelNumber -1].LoadData();
+        // Level data is indexed one below the scene index, so scene 1 uses _levels[0]; the menu,
+        // scene 0, has no level data.
+        if (levelNumber > 0)
+        {
+            _levels[levelNumber -1].LoadData();
+        }
     }
     IEnumerator AnnouncmentScreen(string text, bool reloadLevel = false)
     {
