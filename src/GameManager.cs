@@ -108,7 +108,7 @@ public class GameManager : MonoBehaviour
         }
         // Fails only when coverage is under the threshold and ammo is gone, so the last seed still
         // has the chance to win.
-        if (_currentRootCoveragePercent < _rootCoveragePercentRequired && !_variableHolder.HasAmmo)
+        else if (_currentRootCoveragePercent < _rootCoveragePercentRequired && !_variableHolder.HasAmmo)
         {
             ReloadCurrentLevel();
         }

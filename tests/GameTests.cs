@@ -196,7 +196,7 @@ public class GameTests
         string output = Output(() => Run("play", "fire -10 0", "bouncy", "fire 10 0",
             "mighty", "fire -10 0", "basic", "fire 10 0", "mighty", "fire -10 0", "basic", "fire 10 0"));
         Assert.DoesNotContain("Exception", output);
-        Assert.Contains("scene 0", Host.State());
+        Assert.Contains(@"scene 0 | announcement ""Level\n00""", Host.State());
         Assert.Same(manager, GameManager.instance);
         string state = Run("play");
         Assert.Contains(@"scene 1 | announcement ""Level\n01""", state);
