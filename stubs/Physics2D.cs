@@ -50,11 +50,11 @@ namespace UnityEngine
                     Collider2D a = colliders[i], b = colliders[j];
                     if (a.gameObject == b.gameObject || !a.Overlaps(b)) continue;
                     touching.Add((a, b));
-                    string message = !(a.isTrigger || b.isTrigger) ? "OnCollisionStay2D"
+                    bool trigger = a.isTrigger || b.isTrigger;
+                    string message = !trigger ? "OnCollisionStay2D"
                         : _touching.Contains((a, b)) ? "OnTriggerStay2D" : "OnTriggerEnter2D";
-                    bool collision = message == "OnCollisionStay2D";
-                    Tell(a.gameObject, message, collision ? new Collision2D() : b);
-                    Tell(b.gameObject, message, collision ? new Collision2D() : a);
+                    Tell(a.gameObject, message, trigger ? b : new Collision2D());
+                    Tell(b.gameObject, message, trigger ? a : new Collision2D());
                 }
             _touching = touching;
         }
