@@ -67,6 +67,7 @@ public class AmmoDisplay : MonoBehaviour
         if (_variableHolder.BasicSeedCount <= 0 && _variableHolder.BouncySeedCount <= 0 && _variableHolder.MightySeedCount <= 0)
         {
             _variableHolder.HasAmmo = false;
+            _outOfAmmoEvent.RaiseEvent();
         }
     }
     private void OnSeedFlightStatusChange(bool status)
@@ -103,7 +104,7 @@ public class AmmoDisplay : MonoBehaviour
         }
     }
 
-    private void OnDestroy()
+    private void OnDisable()
     {
         _seedFiredEvent.OnEventRaised -= OnSeedFired;
         _seedFlightStatusChanged.OnEventRaised -= OnSeedFlightStatusChange;

@@ -34,8 +34,8 @@ public class CameraLogic : MonoBehaviour
         _aimAtSeed = false;
         // Both tweens run two seconds from wherever the camera currently is, so a wall hit
         // mid-follow still returns smoothly.
-        DOVirtual.Float(GetComponent<Camera>().orthographicSize, _defaultcameraSize, 2, (currentSize) => GetComponent<Camera>().orthographicSize = currentSize);
-        DOVirtual.Vector3(transform.position, _defaultPosition, 2, (currentPosition) => transform.position = currentPosition);
+        DOVirtual.Float(GetComponent<Camera>().orthographicSize, _defaultcameraSize, 2, (currentSize) => GetComponent<Camera>().orthographicSize = currentSize).SetTarget(transform);
+        DOVirtual.Vector3(transform.position, _defaultPosition, 2, (currentPosition) => transform.position = currentPosition).SetTarget(transform);
     }
     private void OnDisable()
     {
@@ -46,6 +46,9 @@ public class CameraLogic : MonoBehaviour
     private void OnSeedFired()
     {
         _aimAtSeed = true;
+        // Stops a zoom-out still running from the last wall hit, so it does not fight the zoom-in
+        // and the follow.
+        transform.DOKill();
         // Starts from the stored default size rather than the current size, so firing during a
         // zoom-out snaps back to the default first.
         DOVirtual.Float(_defaultcameraSize, _zoomedInCameraSize, 1, (currentSize) => GetComponent<Camera>().orthographicSize = currentSize);

@@ -40,7 +40,7 @@ public class ScoreDisplay : MonoBehaviour
     {
         _scoreText.SetText($"{GridPathFinder.instance.TilesSpread}/\n{_gameManager._rootCoverageMax}");
     }
-    private void OnDestroy()
+    private void OnDisable()
     {
         _rootCoverageAddedEvent.OnEventRaised -= OnRootCoverageAdded;
     }

@@ -24,6 +24,12 @@ namespace DG.Tweening
 
         public Tween SetUpdate(bool isIndependentUpdate) => this;
 
+        public Tween SetTarget(object target)
+        {
+            this.target = target;
+            return this;
+        }
+
         internal bool Step(float deltaTime)
         {
             elapsed += deltaTime;

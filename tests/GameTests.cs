@@ -58,10 +58,17 @@ public class GameTests
     [Fact]
     public void FiringSpendsOneSeedOfTheSelectedTypeUntilAllAreGone()
     {
-        Assert.Contains(@"ammo Basic\n0 Bouncy\n1", Run("play", "fire 0 5"));
+        int outOfAmmo = 0;
+        Host.OutOfAmmo.OnEventRaised += () => outOfAmmo++;
+        Run("play");
+        Host.Ammo.gameObject.SetActive(false);
+        Host.Ammo.gameObject.SetActive(true);
+        Assert.Contains(@"ammo Basic\n0 Bouncy\n1", Run("fire 0 5"));
         Assert.True(VariableHolder.instance.HasAmmo);
+        Assert.Equal(0, outOfAmmo);
         Assert.Contains(@"ammo Basic\n0 Bouncy\n0", Run("bouncy", "fire 0 5"));
         Assert.False(VariableHolder.instance.HasAmmo);
+        Assert.Equal(1, outOfAmmo);
     }
 
     [Fact]
