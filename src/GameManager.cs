@@ -99,7 +99,7 @@ public class GameManager : MonoBehaviour
     {
         // Example: 30 tiles spread with a maximum of 60 gives 50%; a maximum of 0 yields infinity
         // or NaN.
-        _currentRootCoveragePercent = ((float)GridPathFinder.instance.TilesSpread / (float)_rootCoverageMax) * 100;
+        _currentRootCoveragePercent = (GridPathFinder.instance.TilesSpread / _rootCoverageMax) * 100;
         Debug.Log($"Tiles spread = {GridPathFinder.instance.TilesSpread}");
         // The threshold must be strictly exceeded; landing exactly on it neither wins nor fails.
         if (_currentRootCoveragePercent > _rootCoveragePercentRequired)
