@@ -40,7 +40,6 @@ public class AudioManager : MonoBehaviour
 
         if (isDestroyed == false)
         {
-            new Sound();
             this.gameObject.AddComponent<AudioSource>();
 
             fileCount = 0;
