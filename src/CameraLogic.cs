@@ -64,8 +64,7 @@ public class CameraLogic : MonoBehaviour
             Vector3 to = _target.position + _defaultPosition;
             // A fixed 0.1 fraction per physics step closes about 10% of the remaining gap each
             // tick.
-            Vector3 newPos = Vector3.Lerp(transform.position, to, _smoothSpeedIn);
-            transform.position = newPos;
+            transform.position = Vector3.Lerp(transform.position, to, _smoothSpeedIn);
         }
     }
 }
